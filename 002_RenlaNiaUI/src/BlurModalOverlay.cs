@@ -149,8 +149,7 @@ namespace RenlaNia.UI
             overlayImage.DOFade(m_OverlayColor.a, m_EnterDuration);
             rectTransform.DOScale(Vector3.one, m_EnterDuration).OnComplete(OnEnterComplete);
 
-            // For 0.3 s at the default 0.02 s fixed step this passes 15, but BlurRTGraphic ignores
-            // the value.
+            // For 0.3 s at the default 0.02 s fixed step this passes 15.
             blurRTGraphic.ZoomOut((int)(m_EnterDuration / Time.fixedDeltaTime));
         }
     }

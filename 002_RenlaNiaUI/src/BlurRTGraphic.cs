@@ -33,11 +33,11 @@ namespace RenlaNia.UI
         private float radius = 0.8f;
 
         /// <summary>
-        /// The iterations argument is ignored; the blur always uses the iterations field, which is
-        /// 20.
+        /// Blurs the snapshot in the given number of passes, one a frame.
         /// </summary>
         public void ZoomOut(int iterations = 15)
         {
+            this.iterations = iterations;
             StartCoroutine(AnimBlurIn());
         }
 
@@ -122,7 +122,7 @@ namespace RenlaNia.UI
 
                     SetMaterialDirty();
 
-                    // One pass per frame, so the blur builds up over about 20 frames.
+                    // One pass per frame, so the blur builds up over iterations frames.
                     yield return null;
                 }
             }

@@ -901,6 +901,9 @@ namespace RenlaNia.UI {
 			if (this.inited)
 				return;
 
+			if (itemTemplate != null)
+				this.m_ItemTemplate = itemTemplate.GetComponent<UIListItemViewBase> ();
+
 			// 1 init holders
 			// 1.1 check if is it setted in inspector
 			// 1.2 if we can't find viewport holder, we create and init one
@@ -1136,10 +1139,10 @@ namespace RenlaNia.UI {
 		void SetGridLayoutConstraint(GridLayoutGroup layoutGroup) {
 			layoutGroup.startAxis = this.StartAxis;
 			// The constraint kind follows the start axis. constraintCount is taken from
-			// LayoutColumn.
+			// LayoutRow for a fixed row count and from LayoutColumn for a fixed column count.
 			if (layoutGroup.startAxis == GridLayoutGroup.Axis.Vertical) {
 				layoutGroup.constraint = GridLayoutGroup.Constraint.FixedRowCount;
-				layoutGroup.constraintCount = LayoutColumn;
+				layoutGroup.constraintCount = LayoutRow;
 			} else {
 				layoutGroup.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
 				layoutGroup.constraintCount = LayoutColumn;
@@ -1294,7 +1297,7 @@ namespace RenlaNia.UI {
 				if( AutoItemSize ) {
 					// measuredSizeList is kept to the same length as the data collection, because
 					// the size loops index it by item index.
-					this.measuredSizeList.Remove (this.measuredSizeList [value.index]);
+					this.measuredSizeList.RemoveAt (value.index);
 				}	
 			} else if (kind == ListChangedKind.Add || kind == ListChangedKind.Insert) {
 				if (this._selectedIndices.Length > 0) {
@@ -1518,7 +1521,7 @@ namespace RenlaNia.UI {
 				float left = Padding.left;
 				float right;
 				for (int i = 0; i < _dataCollection.Count; i++) {
-					right = left + ItemSize.x;
+					right = AutoItemSize ? left + measuredSizeList[i].x : left + ItemSize.x;
 					if (right > scrollPosition.x) {
 						if (left <= (scrollPosition.x + mViewportSize.x))
 							_inViewItemIndices.Add (i);
@@ -1818,8 +1821,9 @@ namespace RenlaNia.UI {
 					// 0, so two tail columns are removed.
 					int headCount = Mathf.FloorToInt ((scrollPos.x - ItemPanel.anchoredPosition.x) / this.ItemSize.x);
 					int tailCount = 2 - headCount;
-					this._fullInViewItemIndices.RemoveRange (_inViewItemIndices.Count - tailCount * this._inViewRow, tailCount * this._inViewRow);
-					this._fullInViewItemIndices.RemoveRange (0, headCount * this._inViewRow);
+					int tailTrim = Mathf.Min (this._fullInViewItemIndices.Count, tailCount * this._inViewRow);
+					this._fullInViewItemIndices.RemoveRange (this._fullInViewItemIndices.Count - tailTrim, tailTrim);
+					this._fullInViewItemIndices.RemoveRange (0, Mathf.Min (this._fullInViewItemIndices.Count, headCount * this._inViewRow));
 					// The listener is raised only when the set of fully visible indices changes.
 					// Order is ignored because EqualsListInt compares membership.
 					if (!EqualsListInt (oldFullInViewItemIndices, this._fullInViewItemIndices)) {
@@ -2106,6 +2110,7 @@ namespace RenlaNia.UI {
 			if (this.IsVertialLayout ()) {
 				
 				if (AutoItemSize) {
+					curContentPos.y = Padding.top;
 					for (int i = 0; i < itemIndex; i++) curContentPos.y += measuredSizeList [i].y + Spacing.y;
 				} else curContentPos.y = itemIndex * (this.ItemSize.y + this.Spacing.y) + Padding.top;
 
@@ -2119,6 +2124,7 @@ namespace RenlaNia.UI {
 			} else if (this.IsHorizontalLayout ()) {
 				
 				if (AutoItemSize) {
+					curContentPos.x = Padding.left;
 					for (int i = 0; i < itemIndex; i++) curContentPos.x += measuredSizeList [i].x + Spacing.x;
 				} else curContentPos.x = itemIndex * (this.ItemSize.x + this.Spacing.x) + Padding.left;
 

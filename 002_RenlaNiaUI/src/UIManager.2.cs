@@ -463,6 +463,9 @@ namespace RenlaNia.UI
             if (tmpl == null) throw new Exception("[" + GetType() + "] no found template definition in UIManager.");
 
             T view = GetViewFromCached(tmplName) as T;
+            // The cache holds idle views only, so a reused view leaves it.
+            if (view != null)
+                cacheViews.Remove(tmplName);
             if (view == null) {
                 if (tmpl != null && tmpl.value != null) {
                     view = GenerateView<T>(parent, tmpl.name, tmpl.value);
@@ -628,11 +631,12 @@ namespace RenlaNia.UI
         
         /// <summary>
         /// The old screen gets OnExitEnd and is closed, one frame apart, before the new screen gets
-        /// OnEnterEnd. The previous template name is read before _currentScreen is replaced.
+        /// OnEnterEnd. The previous template name is read before the old screen is closed.
         /// </summary>
         IEnumerator FinishScreenTransition() {
             yield return null;
 
+            _prevScreenTemplateName = _currentScreen != null ? _currentScreen.TemplateName : string.Empty;
             if (_currentScreen != null) {
                 _currentScreen.OnExitEnd();
 
@@ -644,7 +648,6 @@ namespace RenlaNia.UI
 
             _nextScreen.OnEnterEnd();
 
-            _prevScreenTemplateName = _currentScreen != null ? _currentScreen.TemplateName : string.Empty;
             _currentScreen = _nextScreen;
             _nextScreen = null;
             TrySetEnable();
@@ -1388,7 +1391,7 @@ namespace RenlaNia.UI
             // sits on its own Loading sorting layer.
             loadingBar = InternalAddView<UILoadingBar>(GetLayer(LayerName.Popup), "UILoadingBar");
             // Keeps the bar usable even while the manager itself is set not interactable.
-            loadingBar.ignoreParentInteractable = true;
+            loadingBar.SetIgnoreParentInteractable(true);
             _popupSorter.RegisterChild(loadingBar.rectTransform, PopupSortingLayer.Loading);
             _popupSorter.Sort();
 
@@ -1425,17 +1428,17 @@ namespace RenlaNia.UI
         }
         
         /// <summary>
-        /// Waits one frame, shows the message, and when its close callback reports a name, closes
-        /// that view and starts the oldest queued message.
+        /// Adds the message view to the list at once, shows the message one frame later, and when
+        /// its close callback reports a name, closes that view and starts the oldest queued message.
         /// </summary>
         IEnumerator FinishPopupMessage(MessageData msgData) {
-            yield return null;
-
             MessageView msgView = InternalAddView<MessageView>(GetLayer(LayerName.Popup), "Message");
 			_popupSorter.RegisterChild(msgView.rectTransform, PopupSortingLayer.Message);
 			_popupSorter.Sort();
 
 			messageViewList.Add(msgView);
+            yield return null;
+
             msgView.OnLoad(null);
             msgView.Show(msgData.msg, msgData.title, msgData.args, (msgName) => {
                 MessageView removeMsgv = messageViewList.Find(msgv => msgv.ViewName == msgName);

@@ -76,11 +76,11 @@ namespace RenlaNia.UI
             rectTransform.anchorMin = new Vector2(0, 0);
             rectTransform.anchorMax = new Vector2(1, 1);
 
-            // Turns pixel insets into canvas-unit offsets; the bottom inset is the screen height
-            // minus the safe area's top edge.
-            rectTransform.offsetMin = new Vector2(safeArea.x * scaleFactor, (Screen.height - safeArea.yMax) * scaleFactor);
-            // As written, the top offset comes from safeArea.yMin, the bottom edge.
-            rectTransform.offsetMax = new Vector2(-(Screen.width - safeArea.xMax) * scaleFactor, -safeArea.yMin * scaleFactor);
+            // Turns pixel insets into canvas-unit offsets; the bottom inset is the safe area's bottom
+            // edge, since the safe area's origin is the screen's bottom-left.
+            rectTransform.offsetMin = new Vector2(safeArea.x * scaleFactor, safeArea.yMin * scaleFactor);
+            // The top inset is the screen height minus the safe area's top edge.
+            rectTransform.offsetMax = new Vector2(-(Screen.width - safeArea.xMax) * scaleFactor, -(Screen.height - safeArea.yMax) * scaleFactor);
         }
     }
 }
