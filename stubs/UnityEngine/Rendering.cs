@@ -44,7 +44,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Each change of a value sends OnCanvasGroupChanged to the behaviours on its object and below.
+    /// Each value set sends OnCanvasGroupChanged to the behaviours on its object and below.
     /// </summary>
     public sealed class CanvasGroup : Behaviour
     {
@@ -53,10 +53,10 @@ namespace UnityEngine
         [SerializeField] bool m_BlocksRaycasts = true;
         [SerializeField] bool m_IgnoreParentGroups;
 
-        public float alpha { get { return m_Alpha; } set { if (m_Alpha != value) { m_Alpha = value; Changed(); } } }
-        public bool interactable { get { return m_Interactable; } set { if (m_Interactable != value) { m_Interactable = value; Changed(); } } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { if (m_BlocksRaycasts != value) { m_BlocksRaycasts = value; Changed(); } } }
-        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { if (m_IgnoreParentGroups != value) { m_IgnoreParentGroups = value; Changed(); } } }
+        public float alpha { get { return m_Alpha; } set { m_Alpha = value; Changed(); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; Changed(); } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; Changed(); } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; Changed(); } }
 
         void Changed()
         {
@@ -149,6 +149,11 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        /// <summary>
+        /// The materials of the blits drawn into it, in order, for reading back.
+        /// </summary>
+        public readonly List<Material> blits = new List<Material>();
+
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width;
@@ -167,7 +172,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { if (dest != null) dest.blits.Add(mat); }
     }
 
     public sealed class Sprite : Object
