@@ -165,7 +165,6 @@ namespace RenlaNia.UI
 
             // Destroyed transforms and ones no longer under the container are dropped; iterating
             // backwards keeps RemoveAt from skipping entries.
-            int notChangeCount = 0;
             for (int i = _layers.Count - 1; i >= 0; i--)
             {
                 for (int j = _layers[i].items.Count - 1; j >= 0; j--)
@@ -174,19 +173,16 @@ namespace RenlaNia.UI
                     {
                         _layers[i].items.RemoveAt(j);
                     }
-                    else
-                        notChangeCount++;
                 }
             }
             // Sorted popups take the last sibling slots, leaving unregistered children below them.
-            // Example: 10 children, 4 popups, slots 6 to 9.
-            int startIndex = _container.childCount - notChangeCount;
+            // Example: 10 children, 4 popups, slots 6 to 9. Each one moves to the last slot in
+            // turn, so an unregistered child above a popup ends up below them all.
             for (int i = 0; i < _layers.Count; i++)
             {
                 for (int j = 0; j < _layers[i].items.Count; j++)
                 {
-                    _layers[i].items[j].transform.SetSiblingIndex(startIndex);
-                    startIndex++;
+                    _layers[i].items[j].transform.SetSiblingIndex(_container.childCount - 1);
                 }
             }
         }
