@@ -23,8 +23,6 @@ namespace UnityEngine
             else base.SetName(value);
         }
 
-        public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
-
         internal void EnsureAwake()
         {
             if (m_Awoken) return;
@@ -33,11 +31,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
@@ -183,11 +179,6 @@ namespace UnityEngine
             found = list.ToArray();
             s_Cache[(type, name)] = found;
             return found;
-        }
-
-        internal static bool Has(object target, string name)
-        {
-            return Find(target.GetType(), name).Length > 0;
         }
 
         /// <summary>

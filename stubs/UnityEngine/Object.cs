@@ -70,11 +70,6 @@ namespace UnityEngine
             return Serializer.Instantiate(original);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Serializer.Instantiate(original);
-        }
-
         /// <summary>
         /// Takes effect at the end of the current frame, as in the engine.
         /// </summary>
@@ -87,11 +82,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj)
         {
             Destroy(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) EngineLoop.DestroyNow(obj);
         }
     }
 

@@ -76,7 +76,7 @@ namespace UnityEngine
             get
             {
                 foreach (var cam in FindObjectsOfType<Camera>())
-                    if (cam.isActiveAndEnabled && cam.CompareTag("MainCamera")) return cam;
+                    if (cam.isActiveAndEnabled && cam.tag == "MainCamera") return cam;
                 return null;
             }
         }
@@ -158,10 +158,8 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.format = format;
         }
 
-        public RenderTextureFormat format { get; private set; }
         public bool autoGenerateMips { get; set; } = true;
         public FilterMode filterMode { get; set; }
         public static RenderTexture active { get; set; }
@@ -179,24 +177,19 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name };
         }
     }
 
@@ -236,7 +229,7 @@ namespace UnityEngine
             m_States.Add(new AnimationState { clip = clip, name = newName });
         }
 
-        public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
+        AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 
         public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
 
@@ -255,8 +248,6 @@ namespace UnityEngine
             state.time = 0;
             return true;
         }
-
-        public void Stop() { foreach (var s in m_States) s.enabled = false; }
 
         public void Sample() { }
 

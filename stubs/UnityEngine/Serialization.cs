@@ -117,25 +117,8 @@ namespace UnityEngine
 
         internal static Object Instantiate(Object original)
         {
-            if (original is GameObject go) return CloneTree(go);
-            if (original is Component c)
-            {
-                CloneTree(c.gameObject, out var map);
-                return map[c];
-            }
-            if (original is ScriptableObject so)
-            {
-                var copy = (Object)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<Object, Object>(), 0);
-                copy.name = so.name + "(Clone)";
-                return copy;
-            }
-            throw new ArgumentException("Instantiate: cannot clone " + original);
-        }
-
-        static GameObject CloneTree(GameObject original)
-        {
-            return CloneTree(original, out _);
+            if (!(original is GameObject go)) throw new ArgumentException("Instantiate: only a GameObject is cloned here, not " + original);
+            return CloneTree(go);
         }
 
         /// <summary>
@@ -143,9 +126,9 @@ namespace UnityEngine
         /// copies serialized fields, pointing references inside the hierarchy at the clones. The
         /// clone has no parent, keeps the original's active state and wakes up when active.
         /// </summary>
-        static GameObject CloneTree(GameObject original, out Dictionary<Object, Object> map)
+        static GameObject CloneTree(GameObject original)
         {
-            map = new Dictionary<Object, Object>();
+            var map = new Dictionary<Object, Object>();
             var root = CloneObjects(original, null, map);
             root.name = original.name + "(Clone)";
             foreach (var pair in map)
@@ -163,7 +146,6 @@ namespace UnityEngine
         {
             var go = new GameObject(original.name, true);
             go.tag = original.tag;
-            go.layer = original.layer;
             go.SetActiveSilently(original.activeSelf);
             map[original] = go;
             foreach (var c in original.m_Components)
