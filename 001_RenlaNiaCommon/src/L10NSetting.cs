@@ -28,7 +28,6 @@ namespace RenlaNia.Common {
         [NonSerialized] private string _selectedLanguage;
         [NonSerialized] private Dictionary<string, Dictionary<string, string>> _table;
         [NonSerialized] private string _tableLanguage;
-        [NonSerialized] private TextAsset _tableTextAsset;
 
         public string defaultLanguage {
             get {
@@ -110,16 +109,15 @@ namespace RenlaNia.Common {
         }
         /// <summary>
         /// The parsed texts of the selected language, parsed again only when the selected language
-        /// (or the TextAsset configured for it) changes.
+        /// changes.
         /// </summary>
         private Dictionary<string, Dictionary<string, string>> GetTable() {
             string language = selectedLanguage;
-            LanguageText languageText = FindLanguageText(language);
-            TextAsset textAsset = languageText != null ? languageText.textAsset : null;
-            if (_table == null || _tableLanguage != language || !ReferenceEquals(_tableTextAsset, textAsset)) {
+            if (_table == null || _tableLanguage != language) {
+                LanguageText languageText = FindLanguageText(language);
+                TextAsset textAsset = languageText != null ? languageText.textAsset : null;
                 _table = Parse(textAsset == null ? null : textAsset.text);
                 _tableLanguage = language;
-                _tableTextAsset = textAsset;
             }
             return _table;
         }
