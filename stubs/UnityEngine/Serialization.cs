@@ -199,7 +199,7 @@ namespace UnityEngine
                 result = o != null && map.TryGetValue(o, out var mapped) ? mapped : value;
                 return true;
             }
-            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || (type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false)) || (type.IsValueType && type.Namespace == "UnityEngine"))
+            if (type.IsValueType || type == typeof(string))
             {
                 result = value;
                 return true;
