@@ -208,10 +208,17 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
+    /// <summary>
+    /// A clip of an Animation under its name; both are serialized with the Animation.
+    /// </summary>
+    [Serializable]
     public sealed class AnimationState
     {
-        public AnimationClip clip { get; internal set; }
-        public string name { get; internal set; }
+        [SerializeField] AnimationClip m_Clip;
+        [SerializeField] string m_Name;
+
+        public AnimationClip clip { get { return m_Clip; } internal set { m_Clip = value; } }
+        public string name { get { return m_Name; } internal set { m_Name = value; } }
         public float time { get; set; }
         public bool enabled { get; set; }
         public float length { get { return clip.length; } }
@@ -222,7 +229,7 @@ namespace UnityEngine
     /// </summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> m_States = new List<AnimationState>();
+        [SerializeField] List<AnimationState> m_States = new List<AnimationState>();
 
         public void AddClip(AnimationClip clip, string newName)
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace RenlaNia.Tests
 {
-    public class AnimationEffectTests : EngineTest
+    public class AnimationEffectTests : SceneTest
     {
         readonly Animation anim;
         readonly ViewAnimationEffect eff;
@@ -21,19 +21,33 @@ namespace RenlaNia.Tests
             eff.effectClips.Add(new AnimEffectClip { tag = "exit", clipName = "close" });
         }
 
-        // J15: the tag's clip plays and the callback comes once, when it stops.
+        // J15: a window made from a template plays the tag's clip of its own Animation and opens and closes when each clip stops.
         [Fact]
-        public void PlaysMappedClipAndCallsBackWhenItStops()
+        public void WindowWaitsForEachMappedClip()
         {
-            eff.PlayTransitionAnim("enter", () => calls++);
-            Assert.True(anim.IsPlaying("open"));
-            Seconds(0.45f);
-            Assert.Equal(0, calls);
+            var tmpl = Template<WindowView>("Win", ViewType.Window).gameObject;
+            var clips = tmpl.AddComponent<Animation>();
+            clips.AddClip(new AnimationClip { name = "winIn", length = 0.2f }, "winIn");
+            clips.AddClip(new AnimationClip { name = "winOut", length = 0.2f }, "winOut");
+            var winEff = tmpl.AddComponent<ViewAnimationEffect>();
+            Set(winEff, "m_Animation", clips);
+            winEff.effectClips.Add(new AnimEffectClip { tag = "enter", clipName = "winIn" });
+            winEff.effectClips.Add(new AnimEffectClip { tag = "exit", clipName = "winOut" });
+            Init();
+
+            var name = manager.PopupWindow("Win", "enter");
+            Frames(3);
+            Assert.True(manager.GetWindow(name).GetComponent<Animation>().IsPlaying("winIn"));
+            Seconds(0.15f);
+            Assert.True(manager.IsWindowOpening());
             Seconds(0.1f);
-            Assert.False(anim.isPlaying);
-            Assert.Equal(1, calls);
-            Frames(5);
-            Assert.Equal(1, calls);
+            Assert.False(manager.IsWindowOpening());
+            manager.CloseWindow(name, "exit");
+            Seconds(0.15f);
+            Assert.Equal(1, manager.GetWindowCount());
+            Seconds(0.2f);
+            Assert.Equal(0, manager.GetWindowCount());
+            Assert.Empty(warnings);
         }
 
         // No animation, a clip already playing, an unknown tag or a missing clip: a warning and an immediate callback.
