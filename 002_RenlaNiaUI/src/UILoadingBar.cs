@@ -17,7 +17,7 @@ namespace RenlaNia.UI
         private Text m_MessageText;
 
         [System.NonSerialized]
-        public UnityEvent onCanceled;
+        public UnityEvent onCanceled = new UnityEvent();
 
         private bool _cancelled = false;
         private float _beginTime;

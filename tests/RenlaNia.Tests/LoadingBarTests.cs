@@ -1,5 +1,4 @@
 using RenlaNia.UI;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,7 +10,6 @@ namespace RenlaNia.Tests
         {
             manager.ShowLoadingBar(cancelTime, false, message);
             var bar = (UILoadingBar)manager.loadingBar;
-            bar.onCanceled = new UnityEvent();
             if (onCanceled != null) bar.onCanceled.AddListener(() => onCanceled());
             return bar;
         }
