@@ -36,8 +36,9 @@ namespace RenlaNia.UI
         {
             base.Awake();
             // This runs before any selection change, so the image shows the serialized sprite from
-            // the start. It assumes m_BgImage is assigned, unlike the null-checked handlers below.
-            m_BgImage.sprite = m_BgSprite;
+            // the start. Like the handlers below, it skips an unassigned m_BgImage.
+            if (m_BgImage != null)
+                m_BgImage.sprite = m_BgSprite;
         }
 
         private void OnItemSelect()

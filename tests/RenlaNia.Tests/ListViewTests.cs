@@ -355,14 +355,12 @@ namespace RenlaNia.Tests
             Assert.All(Enumerable.Range(0, 5), i => Assert.Equal("1.00/1.00/0", Pose(list.ItemToView(i))));
         }
 
-        // J22: the default template (made under an inactive parent, as its Awake reads the image it
-        // assigns only after) and the holders Init builds; a standard item shows its caption, the
-        // selection tint and the data's interactable.
+        // J22: the default template (made under an active parent) and the holders Init builds; a
+        // standard item shows its caption, the selection tint and the data's interactable.
         [Fact]
         public void StandardItemShowsCaptionSelectionAndInteractable()
         {
             var parent = UIObject("Parent");
-            parent.SetActive(false);
             var template = UIListView.CreateDefaultItemTemplate(parent);
             Assert.Same(template.GetComponent<Image>(), template.BgImage);
             Assert.Same(template.CaptionText.transform, template.transform.GetChild(0));
