@@ -43,10 +43,16 @@ namespace RenlaNia.UI
 
         /// <summary>
         /// Creates a new material and two render textures on every call, sized 960 high with width
-        /// from the camera aspect; at aspect 0.5625 that is 540 by 960.
+        /// from the camera aspect; at aspect 0.5625 that is 540 by 960. The material and texture
+        /// of the capture before are freed.
         /// </summary>
         public void CaptureTexture()
         {
+            if (blurMaterial != null)
+            {
+                Destroy(blurMaterial);
+                Destroy(m_SourceTexture);
+            }
             blurMaterial = new Material(m_BlurShader);
 
             m_CaptureCamera = Camera.main;
@@ -76,7 +82,8 @@ namespace RenlaNia.UI
             enabled = true;
 
             // From here on both fields point at the same texture, so the blur passes write into
-            // the captured image.
+            // the captured image; the output texture made above is freed.
+            Destroy(m_OutputTexture);
             m_OutputTexture = m_SourceTexture;
 
             SetMaterialDirty();
@@ -125,6 +132,20 @@ namespace RenlaNia.UI
                     // One pass per frame, so the blur builds up over iterations frames.
                     yield return null;
                 }
+                Destroy(blurRT);
+            }
+        }
+
+        /// <summary>
+        /// The material and texture of the last capture go with the graphic.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (blurMaterial != null)
+            {
+                Destroy(blurMaterial);
+                Destroy(m_SourceTexture);
             }
         }
 

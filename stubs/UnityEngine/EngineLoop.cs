@@ -212,6 +212,7 @@ namespace UnityEngine
             Screen.safeArea = new Rect(0, 0, 1080, 1920);
             Application.isEditor = false;
             RenderTexture.active = null;
+            RenderTexture.made.Clear();
         }
     }
 

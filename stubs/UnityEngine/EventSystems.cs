@@ -16,6 +16,7 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
         protected virtual void OnRectTransformDimensionsChange() { }
         protected virtual void OnBeforeTransformParentChanged() { }
         protected virtual void OnTransformParentChanged() { }

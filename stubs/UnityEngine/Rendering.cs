@@ -40,6 +40,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The topmost Canvas above this one, or this one when there is none.
+        /// </summary>
+        public Canvas rootCanvas
+        {
+            get
+            {
+                var root = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                {
+                    var canvas = t.gameObject.GetComponent<Canvas>();
+                    if (canvas != null) root = canvas;
+                }
+                return root;
+            }
+        }
+
         public float referencePixelsPerUnit { get { return 100; } }
     }
 
@@ -154,8 +171,14 @@ namespace UnityEngine
         /// </summary>
         public readonly List<Material> blits = new List<Material>();
 
+        /// <summary>
+        /// Every render texture made since EngineLoop.Reset, in order, for reading back.
+        /// </summary>
+        public static readonly List<RenderTexture> made = new List<RenderTexture>();
+
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
+            made.Add(this);
             this.width = width;
             this.height = height;
         }

@@ -42,7 +42,8 @@ namespace RenlaNia.Tests
             Assert.True(now == null);
         }
 
-        // BlurModalOverlay as the manager's overlay: screen zooms out, snapshot 540x960 blurred in 15 passes, tint fades in; Exit restores
+        // BlurModalOverlay as the manager's overlay: screen zooms out, snapshot 540x960 blurred in 15 passes, tint fades in; a new capture
+        // frees the last one; Exit restores and frees every render texture
         [Fact]
         public void BlurOverlayBlursSnapshotBehindWindow()
         {
@@ -70,11 +71,16 @@ namespace RenlaNia.Tests
             Assert.Equal(-Math.Sin(angle) * r, last.y, 5);
             var tint = overlay.GetComponentsInChildren<Image>(false).Single(i => i.name == "overlayMask");
             Assert.Equal(0.3f, tint.color.a, 3);
+            var mat = rt.blits[0];
+            blur.CaptureTexture();
+            Frames(1);
+            Assert.True(rt == null && mat == null);
 
             manager.CloseWindow(dlg);
             Seconds(1);
             Assert.Equal(1, screen.localScale.x);
             Assert.True(overlay == null);
+            Assert.All(RenderTexture.made, t => Assert.True(t == null));
         }
     }
 }
