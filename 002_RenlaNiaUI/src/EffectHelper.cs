@@ -25,15 +25,12 @@ namespace RenlaNia.UI
         private static Canvas GetRootCanvas(Transform t)
         {
             //Cache the value to avoid calling GetComponentInParent many times
-            if (_canvas == null)
+            if (_canvas == null || !t.IsChildOf(_canvas.transform))
             {
-                // The canvas is cached once in a static field, so every later call reuses the
-                // first target's canvas, even for targets under a different canvas.
-                _canvas = t.GetComponentInParent<Canvas>();
+                // The cache is found again for a target outside the cached root canvas.
+                _canvas = t.GetComponentInParent<Canvas>().rootCanvas;
             }
 
-            // GetComponentInParent returns the nearest Canvas above the target, which may be a
-            // nested canvas rather than the topmost one.
             return _canvas;
         }
 
@@ -248,8 +245,14 @@ namespace RenlaNia.UI
                     tweenFade.SetEase(ease);
             }
 
-            // tweenAnimation stays null when the type matches no branch above, and this call then
-            // throws.
+            // tweenAnimation stays null when the type matches no branch above, such as None; the
+            // callback then runs at once.
+            if (tweenAnimation == null)
+            {
+                callback?.Invoke();
+                return;
+            }
+
             if (ease == Ease.INTERNAL_Custom)
                 tweenAnimation.SetEase(customCurve);
             else

@@ -47,10 +47,12 @@ namespace RenlaNia.Tests
             Assert.Equal(3, calls);
         }
 
-        // Fades run from/to fadeValue from full alpha, zooms from/to zoomScale from scale 1.
+        // Fades run from/to fadeValue from full alpha, zooms from/to zoomScale from scale 1; None calls back at once.
         [Fact]
         public void FadeAndZoomTypes()
         {
+            Play(EffectType.None);
+            Assert.Equal(1, calls);
             var group = Play(EffectType.FadeIn, fade: 0.2f);
             Assert.Equal(0.2f, group.alpha, 3);
             Seconds(0.35f);
@@ -75,13 +77,20 @@ namespace RenlaNia.Tests
             Seconds(0.35f);
             Assert.Equal(0.1f, view.localScale.y, 3);
             Assert.Equal(0.4f, group.alpha, 3);
-            Assert.Equal(4, calls);
+            Assert.Equal(5, calls);
         }
 
-        // Moves start from a reset position and go the clip distance, or the canvas size when it is 0.
+        // Moves start from a reset position and go the clip distance, or the root canvas size when it is 0.
         [Fact]
         public void MoveTypes()
         {
+            var nested = UIObject("Nested", view.parent);
+            nested.AddComponent<Canvas>();
+            ((RectTransform)nested.transform).sizeDelta = new Vector2(500, 500);
+            var inner = (RectTransform)UIObject("Inner", nested.transform).transform;
+            EffectHelper.Play(new EffectClip { target = inner, type = EffectType.FromRight });
+            Assert.Equal(1080, inner.localPosition.x, 3);
+
             view.localPosition = new Vector3(0, 5, 0);
             var group = Play(EffectType.FromLeftFadeIn, -50);
             Assert.Equal(-50, view.localPosition.x, 3);
