@@ -69,9 +69,11 @@ namespace RenlaNia.UI
             {
                 isPlaying = false;
 
-                completeCallback?.Invoke();            
-                // The callback is cleared after it runs so it fires only once.
+                var callback = completeCallback;
+                // The callback is cleared before it runs so it fires only once, and a transition it
+                // starts keeps its own callback.
                 completeCallback = null;
+                callback?.Invoke();
             }
         }
 

@@ -69,7 +69,7 @@ namespace RenlaNia.Tests
             Assert.Equal(14, calls);
         }
 
-        // ResetAnim stops the clip and drops the pending callback.
+        // ResetAnim stops the clip and drops the pending callback; a clip started from a callback keeps its own.
         [Fact]
         public void ResetAnimStopsAndDropsCallback()
         {
@@ -82,6 +82,9 @@ namespace RenlaNia.Tests
             eff.PlayTransitionAnim("enter", () => calls++);
             Seconds(0.6f);
             Assert.Equal(1, calls);
+            eff.PlayTransitionAnim("enter", () => eff.PlayTransitionAnim("enter", () => calls++));
+            Seconds(1.2f);
+            Assert.Equal(2, calls);
         }
     }
 }
