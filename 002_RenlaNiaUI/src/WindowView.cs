@@ -64,6 +64,7 @@ namespace RenlaNia.UI
             if (!_closing)
             {
                 _closing = true;
+                _closeCancelled = false;
                 onBeginClose.Invoke(closeDetail);
                 if (!_closeCancelled)
                     OwnerManager.CloseDialogNormalEffect(this);
@@ -81,8 +82,7 @@ namespace RenlaNia.UI
         }
 
         /// <summary>
-        /// Once set, the cancel flag holds until the next OnLoad, so later NormalClose calls still
-        /// skip the close effect.
+        /// Cancels the close request in progress; the next NormalClose asks the listeners again.
         /// </summary>
         public void CancelClose()
         {

@@ -117,7 +117,7 @@ namespace RenlaNia.Tests
             Assert.NotSame(manager.GetWindow(0), manager.GetWindow(1));
         }
 
-        // btn_Close closes unless onBeginClose cancels; onClose gets closeDetail; the popup clip plays
+        // btn_Close closes unless onBeginClose cancels, and a later request closes; onClose gets closeDetail; the popup clip plays
         [Fact]
         public void WindowViewCloseButtonEventsAndAudio()
         {
@@ -132,7 +132,7 @@ namespace RenlaNia.Tests
             Seconds(1);
             Assert.Same(clip, Object.FindObjectsOfType<AudioSource>().Single().playedClips.Single());
             int begun = 0, closed = -1;
-            win.onBeginClose.AddListener(d => { begun++; win.CancelClose(); });
+            win.onBeginClose.AddListener(d => { if (begun++ == 0) win.CancelClose(); });
             win.onClose.AddListener(d => closed = d);
             Click(win.transform.GetChild(0).gameObject);
             Seconds(1);
@@ -140,8 +140,9 @@ namespace RenlaNia.Tests
             Assert.Equal(1, manager.GetWindowCount());
 
             win.closeDetail = 7;
-            manager.CloseWindow(win);
+            Click(win.transform.GetChild(0).gameObject);
             Seconds(1);
+            Assert.Equal(2, begun);
             Assert.Equal(7, closed);
 
             var tip = manager.GetWindow(manager.PopupWindow("Tip"));
