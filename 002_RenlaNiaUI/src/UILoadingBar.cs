@@ -51,8 +51,8 @@ namespace RenlaNia.UI
             _beginTime = Time.time;
             _cancelled = false;
 
-            // A listener is added on every load, so after a second load the same handler runs
-            // twice per tap.
+            // The listener is taken out before it is added, so a reused bar handles a tap once.
+            GetComponent<UIButton>().onClick.RemoveListener(OnBtnCloseClick);
             GetComponent<UIButton>().onClick.AddListener(OnBtnCloseClick);
         }
 

@@ -43,6 +43,21 @@ namespace RenlaNia.Tests
             Assert.True(bar == null);
         }
 
+        // A caching bar template reuses the bar, and one tap then cancels it once.
+        [Fact]
+        public void ReusedBarCancelsOnce()
+        {
+            Init();
+            manager.GetViewTemplate("UILoadingBar").cache = true;
+            int canceled = 0;
+            var bar = Show(1, null, () => canceled++);
+            manager.HideLoadingBar();
+            Assert.Same(bar, Show(1, null));
+            Seconds(1.1f);
+            Click(bar.gameObject);
+            Assert.Equal(1, canceled);
+        }
+
         // An empty message shows "Loading..."; cancelTime <= 0 never cancels on a tap.
         [Fact]
         public void EmptyMessageAndNoCancelTime()
