@@ -218,7 +218,7 @@ namespace RenlaNia.UI {
 						var oldValue = this._intTag;
 						this._intTag = value;
 
-						this.NotifyPropertyChanged ("tag", value, oldValue);
+						this.NotifyPropertyChanged ("intTag", value, oldValue);
 					}
 				}
 			}
@@ -1239,7 +1239,7 @@ namespace RenlaNia.UI {
 				// There are Count - 1 gaps between Count items. Measured or fixed widths are added
 				// below.
 				this.mContentSize.x = Spacing.x * (_dataCollection.Count - 1) + Padding.left + Padding.right;
-				this.mContentSize.y = Spacing.y;
+				this.mContentSize.y = ItemSize.y;
 				if (AutoItemSize) {
 					foreach(Vector2 size in measuredSizeList) this.mContentSize.x += size.x;
 				} else {
@@ -1924,7 +1924,8 @@ namespace RenlaNia.UI {
 			// computed above.
 			if (this.requestPosScrollRect) {
 				this.SetScrollRectEnabled ();
-				m_ScrollRect.normalizedPosition = this.normalizedPosition;
+				if (m_ScrollRect != null)
+					m_ScrollRect.normalizedPosition = this.normalizedPosition;
 				this.requestPosScrollRect = false;
 			}
 
@@ -2571,10 +2572,14 @@ namespace RenlaNia.UI {
 
 				// Only one queue is processed per frame, and enter entries take priority over exit
 				// entries. Exit entries wait for a frame with no pending enter entries.
-				if (enterItemAnimInfo.queue.Count > 0)
+				// A running stagger is stopped first, since the new one takes over the whole queue.
+				if (enterItemAnimInfo.queue.Count > 0) {
+					if (enterTweenCoroutine != null) StopCoroutine (enterTweenCoroutine);
 					enterTweenCoroutine = StartCoroutine (DoItemEnterTween ());
-				else if (exitItemAnimInfo.queue.Count > 0)
+				} else if (exitItemAnimInfo.queue.Count > 0) {
+					if (exitTweenCoroutine != null) StopCoroutine (exitTweenCoroutine);
 					exitTweenCoroutine = StartCoroutine (DoItemExitTween ());
+				}
 
 				// The pending queue is cleared after the coroutine starts, because totalTime and
 				// the branch choice above read its count.

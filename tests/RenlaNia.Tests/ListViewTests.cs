@@ -298,7 +298,7 @@ namespace RenlaNia.Tests
             Assert.True(group.interactable && group.blocksRaycasts);
         }
 
-        // J21: dragging the ScrollRect updates the items in view; a grid reports its fully visible items when they change.
+        // J21: dragging the ScrollRect updates the items in view, ScrollTo does so with no ScrollRect; a grid reports its fully visible items when they change.
         [Fact]
         public void ScrollChangesItemsInViewAndFullInView()
         {
@@ -308,6 +308,10 @@ namespace RenlaNia.Tests
             Frames(1);
             Assert.Equal(Enumerable.Range(9, 8), list.InViewItemIndices);
             Assert.Equal(-468, list.ItemPanel.anchoredPosition.y);
+            var bare = NewList(Mode.Vertical, 20, l => Set(l, "m_ScrollRect", null));
+            bare.ScrollTo(10);
+            Frames(2);
+            Assert.Contains(10, bare.InViewItemIndices);
 
             var full = new List<int[]>();
             var grid = NewList(Mode.Grid, 0, l => { l.LayoutColumn = 2; l.StartAxis = GridLayoutGroup.Axis.Horizontal; l.onFullInViewChanged.AddListener(full.Add); });
