@@ -48,11 +48,7 @@ namespace RenlaNia.UI
         /// </summary>
         public void CaptureTexture()
         {
-            if (blurMaterial != null)
-            {
-                Destroy(blurMaterial);
-                Destroy(m_SourceTexture);
-            }
+            FreeCapture();
             blurMaterial = new Material(m_BlurShader);
 
             m_CaptureCamera = Camera.main;
@@ -142,6 +138,14 @@ namespace RenlaNia.UI
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            FreeCapture();
+        }
+
+        /// <summary>
+        /// Frees the material and texture a capture made; there are none before the first capture.
+        /// </summary>
+        private void FreeCapture()
+        {
             if (blurMaterial != null)
             {
                 Destroy(blurMaterial);

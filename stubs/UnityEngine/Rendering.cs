@@ -30,15 +30,7 @@ namespace UnityEngine
         /// <summary>
         /// True when no Canvas sits above this one.
         /// </summary>
-        public bool isRootCanvas
-        {
-            get
-            {
-                for (var t = transform.parent; t != null; t = t.parent)
-                    if (t.gameObject.GetComponent<Canvas>() != null) return false;
-                return true;
-            }
-        }
+        public bool isRootCanvas { get { return rootCanvas == this; } }
 
         /// <summary>
         /// The topmost Canvas above this one, or this one when there is none.
