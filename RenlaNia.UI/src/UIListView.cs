@@ -947,7 +947,7 @@ namespace RenlaNia.UI {
 				typicalItemView = m_ItemTemplate;
 			}
 			else {
-				var go = (GameObject)GameObject.Instantiate (m_ItemTemplate.gameObject);
+				var go = GameObject.Instantiate (m_ItemTemplate.gameObject);
 				go.SetParentAndAlign (m_ScrollContent.gameObject);
 				go.name = m_ItemTemplate.name + "Typical";
 				typicalItemView = go.GetComponent<UIListItemViewBase>();
@@ -1223,14 +1223,14 @@ namespace RenlaNia.UI {
 					// The height is never smaller than the viewport, so a short grid still fills
 					// the view.
 					this.mContentSize.y = Mathf.Max (this.mContentSize.y, this.mViewportSize.y);
-					int itemCount = Mathf.CeilToInt ((float)this._dataCollection.Count / (float)this.LayoutRow);
+					int itemCount = Mathf.CeilToInt ((float)this._dataCollection.Count / this.LayoutRow);
 
 					this.mContentSize.x = (this.ItemSize.x + this.Spacing.x) * itemCount - this.Spacing.x + Padding.left + Padding.right;
 				} else {
 					
 					this.mContentSize.x = (this.ItemSize.x + this.Spacing.x) * this.LayoutColumn - this.Spacing.x + Padding.left + Padding.right;
 					this.mContentSize.x = Mathf.Max (this.mContentSize.x, this.mViewportSize.x);
-					int itemCount = Mathf.CeilToInt ((float)this._dataCollection.Count / (float)this.LayoutColumn);
+					int itemCount = Mathf.CeilToInt ((float)this._dataCollection.Count / this.LayoutColumn);
 
 					this.mContentSize.y = (this.ItemSize.y + this.Spacing.y) * itemCount - this.Spacing.y + Padding.top + Padding.bottom;
 				}
@@ -1371,7 +1371,7 @@ namespace RenlaNia.UI {
 			
 		GameObject CreateDefaultItemView(GameObject parent) {
 			
-			var newGo = (GameObject)GameObject.Instantiate (m_ItemTemplate.gameObject);
+			var newGo = GameObject.Instantiate (m_ItemTemplate.gameObject);
 			newGo.SetParentAndAlign (parent);
 			return newGo;
 		}									
@@ -1584,8 +1584,7 @@ namespace RenlaNia.UI {
 		/// create/instantiate new item view from the itemTemplate
 		/// </summary>
 		UIListItemViewBase CreateItemView() {
-			GameObject go = null;
-			go = (GameObject)GameObject.Instantiate (m_ItemTemplate.gameObject);
+			GameObject go = GameObject.Instantiate (m_ItemTemplate.gameObject);
 
 			go.SetActive (true);
 			go.SetParentAndAlign (this.ItemPanel.gameObject);
@@ -2368,9 +2367,9 @@ namespace RenlaNia.UI {
 			}else if (IsGridLayout ()) {
 				if (this.StartAxis == GridLayoutGroup.Axis.Vertical) {
 					colIndex = itemIndex % LayoutRow;
-					rowIndex = Mathf.FloorToInt ((float)itemIndex / (float)LayoutRow);
+					rowIndex = Mathf.FloorToInt ((float)itemIndex / LayoutRow);
 				} else {
-					colIndex = Mathf.FloorToInt ((float)itemIndex / (float)LayoutColumn);
+					colIndex = Mathf.FloorToInt ((float)itemIndex / LayoutColumn);
 					rowIndex = itemIndex % LayoutColumn;
 				}
 			} else {

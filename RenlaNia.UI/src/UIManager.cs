@@ -405,8 +405,7 @@ namespace RenlaNia.UI
                 return _messageTemplate;
             else
             {
-                ViewTemplate tmpl = ViewTemplates.Find(x => x.name == tmplName);
-                return tmpl;
+                return ViewTemplates.Find(x => x.name == tmplName);
             }
         }
 
@@ -422,7 +421,7 @@ namespace RenlaNia.UI
         T GenerateView<T>(RectTransform parent, string originalName, RectTransform template) where T : UIViewBase {
             T view;
             if (template != null) {
-                GameObject viewObj = (GameObject)GameObject.Instantiate(template.gameObject);
+                GameObject viewObj = GameObject.Instantiate(template.gameObject);
                 view = viewObj.transform.GetOrAddComponent<T>();
                 view.rectTransform.SetParent(parent);
                 if (!viewObj.activeSelf) viewObj.SetActive(true);
@@ -439,9 +438,8 @@ namespace RenlaNia.UI
         }
 
         UIViewBase GetViewFromCached(string tmplName) {
-            string key = tmplName;
-            if (cacheViews.ContainsKey(key))
-                return cacheViews[key];
+            if (cacheViews.ContainsKey(tmplName))
+                return cacheViews[tmplName];
             else
                 return null;
         }
@@ -931,7 +929,7 @@ namespace RenlaNia.UI
             if (overlay == null) {
                 // A new overlay is registered on the Dialog sorting layer, the same layer as
                 // windows, so SortPopupViews can put it between them.
-                GameObject overlayObj = (GameObject)GameObject.Instantiate(m_ModelOverlayTemplate.gameObject);
+                GameObject overlayObj = GameObject.Instantiate(m_ModelOverlayTemplate.gameObject);
                 overlayObj.SetActive(true);
 				overlayObj.transform.SetParent(_popupLayer.transform);
                 overlayObj.transform.localRotation = Quaternion.identity;

@@ -90,14 +90,13 @@ namespace RenlaNia.UI
             var safeArea = GetSafeArea();
             UIUtil.FitToScreenSafeArea(m_SafeAreaContainer, safeArea);
             if (UIManager.logEnable)
-                UnityConsole.LogFormat("UI", "{0} Set safe area container: offsetMin={1}, offsetMax={2}, safeRect={3}", TemplateName, m_SafeAreaContainer.offsetMin, m_SafeAreaContainer.offsetMax, safeArea);
+                UnityConsole.LogFormat(UIManager.logTag, "{0} Set safe area container: offsetMin={1}, offsetMax={2}, safeRect={3}", TemplateName, m_SafeAreaContainer.offsetMin, m_SafeAreaContainer.offsetMax, safeArea);
         }
 
         protected virtual UIButton[] GetActionButtons()
         {
             // Includes inactive buttons, so buttons that are shown later are still routed.
-            var btns = GetComponentsInChildren<UIButton>(true);
-            return btns;
+            return GetComponentsInChildren<UIButton>(true);
         }
 
         void OnActionBtnClick(UIButton target)

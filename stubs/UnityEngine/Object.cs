@@ -65,9 +65,9 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
-            return Serializer.Instantiate(original);
+            return (T)Serializer.Instantiate(original);
         }
 
         /// <summary>
