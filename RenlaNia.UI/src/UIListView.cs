@@ -990,7 +990,7 @@ namespace RenlaNia.UI {
 			this.SetViewsSize ();			
 		}
 
-		void SetDefaultTransfrom(RectTransform transform) {
+		void SetDefaultTransform(RectTransform transform) {
 
 			transform.localScale = Vector3.one;
 			transform.anchorMin = new Vector2 (0, 1f);
@@ -1064,7 +1064,7 @@ namespace RenlaNia.UI {
 			}
 		}
 
-		bool IsVertialLayout() {
+		bool IsVerticalLayout() {
 			return m_LayoutSetting.layoutMode == LayoutMode.Vertical;
 		}
 			
@@ -1338,7 +1338,7 @@ namespace RenlaNia.UI {
 		/// <summary>
 		/// Calcs the scroll view position according to the size of viewport and content.
 		/// </summary>
-		Vector2 CalcScrollPostion(Vector2 normalizedPos) {
+		Vector2 CalcScrollPosition(Vector2 normalizedPos) {
 
 			Vector2 pos = Vector2.zero;
 			// Normalized y is 1 at the top, so it is inverted to get a downward pixel offset. With
@@ -1487,7 +1487,7 @@ namespace RenlaNia.UI {
 		void CalcInViewItems() {
 			_inViewItemIndices.Clear ();
 
-			Vector2 scrollPosition = this.CalcScrollPostion(this.normalizedPosition);
+			Vector2 scrollPosition = this.CalcScrollPosition(this.normalizedPosition);
 			
 			if (IsGridLayout()) {
 				
@@ -1709,7 +1709,7 @@ namespace RenlaNia.UI {
 
 				// 1 release itemView not in viewport
 				int k, n;
-				var oldInviewItems = new List<int>();
+				var newInViewItems = new List<int>();
 				var releaseItems = new List<ListItem> ();
 				foreach(var itemView in this.inViewItemObjectDict.Values) {
 					// Views whose data index has left the visible range are returned to the pool
@@ -1724,15 +1724,15 @@ namespace RenlaNia.UI {
 
 				// 2 find itemData not in view
 				n = this._inViewItemIndices.Count;
-				// oldInviewItems collects visible indices that have no view yet. Only these get a
+				// newInViewItems collects visible indices that have no view yet. Only these get a
 				// pooled or new view.
 				for (k = 0; k < n; k++) {
 					if (this.ItemToView(this._dataCollection[this._inViewItemIndices[k]]) == null)
-						oldInviewItems.Add (this._inViewItemIndices [k]);
+						newInViewItems.Add (this._inViewItemIndices [k]);
 				}
-				n = oldInviewItems.Count;
+				n = newInViewItems.Count;
 				for (k= 0; k < n; k++) {
-					var itemView = this.RetrieveItemView(oldInviewItems[k]);
+					var itemView = this.RetrieveItemView(newInViewItems[k]);
 					// Enter animations are queued only for newly shown views, not for views that
 					// stayed visible.
 					if(m_ItemAnimParam.playEnterAnim)AddToEnterAnimQueue(itemView, null);
@@ -1751,39 +1751,39 @@ namespace RenlaNia.UI {
 				//  Only have to move itempanel, don't have to move item view. itempanel is the content of scrollview
 				//  When the scrollview scroll up to 550 then we move itempanel to 550.
 				if (this._inViewItemIndices.Count > 0) {
-					float scrollY;
+					float panelOffset;
 					var firstItemIndexInView = this._inViewItemIndices [0];
 					if (IsGridLayout ()) {
 						if (StartAxis == GridLayoutGroup.Axis.Vertical) {
 							// With a vertical start axis, each column holds LayoutRow items, so
 							// first index / LayoutRow gives the leading column. Integer division
 							// drops partial columns.
-							scrollY = firstItemIndexInView == 0 ? 0 : ((firstItemIndexInView / LayoutRow) * (ItemSize.x + Spacing.x));
-							this.ItemPanel.anchoredPosition = new Vector2 (scrollY, 0);
+							panelOffset = firstItemIndexInView == 0 ? 0 : ((firstItemIndexInView / LayoutRow) * (ItemSize.x + Spacing.x));
+							this.ItemPanel.anchoredPosition = new Vector2 (panelOffset, 0);
 						}
 						else {
-							scrollY = firstItemIndexInView == 0 ? 0 : ((firstItemIndexInView / LayoutColumn) * (ItemSize.y + Spacing.y));
-							this.ItemPanel.anchoredPosition = new Vector2 (0, -scrollY);
+							panelOffset = firstItemIndexInView == 0 ? 0 : ((firstItemIndexInView / LayoutColumn) * (ItemSize.y + Spacing.y));
+							this.ItemPanel.anchoredPosition = new Vector2 (0, -panelOffset);
 						}
 					} else if (IsHorizontalLayout()) {
-						scrollY = 0;
+						panelOffset = 0;
 						if (firstItemIndexInView > 0) {
 							if (AutoItemSize) {
 								// With measured sizes, the offset is the sum of each earlier
 								// item's measured width plus spacing, so measuredSizeList must
 								// have one entry per data item.
-								for (n = 0; n < firstItemIndexInView; n++) scrollY += measuredSizeList[n].x + Spacing.x;
-							} else scrollY = firstItemIndexInView * (ItemSize.x + Spacing.x);
+								for (n = 0; n < firstItemIndexInView; n++) panelOffset += measuredSizeList[n].x + Spacing.x;
+							} else panelOffset = firstItemIndexInView * (ItemSize.x + Spacing.x);
 						}
-						this.ItemPanel.anchoredPosition = new Vector2 (scrollY, 0);
+						this.ItemPanel.anchoredPosition = new Vector2 (panelOffset, 0);
 					} else {
-						scrollY = 0;
+						panelOffset = 0;
 						if (firstItemIndexInView > 0) {
 							if (AutoItemSize) {
-								for (n = 0; n < firstItemIndexInView; n++) scrollY += measuredSizeList[n].y + Spacing.y;
-							} else scrollY = firstItemIndexInView * (ItemSize.y + Spacing.y);
+								for (n = 0; n < firstItemIndexInView; n++) panelOffset += measuredSizeList[n].y + Spacing.y;
+							} else panelOffset = firstItemIndexInView * (ItemSize.y + Spacing.y);
 						}
-						this.ItemPanel.anchoredPosition = new Vector2 (0,-scrollY);
+						this.ItemPanel.anchoredPosition = new Vector2 (0,-panelOffset);
 					}
 				}
 
@@ -1805,7 +1805,7 @@ namespace RenlaNia.UI {
 
 			// 7 update the fully visible items of the grid
 			if (IsGridLayout ()) {
-				Vector2 scrollPos = this.CalcScrollPostion (this.normalizedPosition);
+				Vector2 scrollPos = this.CalcScrollPosition (this.normalizedPosition);
 				if (StartAxis == GridLayoutGroup.Axis.Vertical) {
 					List<int> oldFullInViewItemIndices = new List<int> (this._fullInViewItemIndices);
 
@@ -2107,7 +2107,7 @@ namespace RenlaNia.UI {
 			var normalizedPos = Vector2.one; // It's like the same mean of "Vector2.up"
 
 			Vector2 curContentPos = Vector2.zero;
-			if (this.IsVertialLayout ()) {
+			if (this.IsVerticalLayout ()) {
 				
 				if (AutoItemSize) {
 					curContentPos.y = Padding.top;
@@ -2362,22 +2362,22 @@ namespace RenlaNia.UI {
 			int colIndex, rowIndex;
 
 			if (IsHorizontalLayout ()) {
-				colIndex = 0;
-				rowIndex = itemIndex;
+				rowIndex = 0;
+				colIndex = itemIndex;
 			}else if (IsGridLayout ()) {
 				if (this.StartAxis == GridLayoutGroup.Axis.Vertical) {
-					colIndex = itemIndex % LayoutRow;
-					rowIndex = Mathf.FloorToInt ((float)itemIndex / LayoutRow);
+					rowIndex = itemIndex % LayoutRow;
+					colIndex = Mathf.FloorToInt ((float)itemIndex / LayoutRow);
 				} else {
-					colIndex = Mathf.FloorToInt ((float)itemIndex / LayoutColumn);
-					rowIndex = itemIndex % LayoutColumn;
+					rowIndex = Mathf.FloorToInt ((float)itemIndex / LayoutColumn);
+					colIndex = itemIndex % LayoutColumn;
 				}
 			} else {
-				colIndex = itemIndex;
-				rowIndex = 0;
+				rowIndex = itemIndex;
+				colIndex = 0;
 			} 
 
-			return new int[]{ rowIndex, colIndex };
+			return new int[]{ colIndex, rowIndex };
 		}
 
 		/// <summary>

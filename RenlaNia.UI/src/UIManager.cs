@@ -1193,8 +1193,8 @@ namespace RenlaNia.UI
             return widgetList.IndexOf(wdg);
         }
         
-        int WidgetIndexOf(WidgetView widgetVieww) {
-            PopupViewGroup wdg = widgetList.Find(g => g.view == widgetVieww);
+        int WidgetIndexOf(WidgetView widgetView) {
+            PopupViewGroup wdg = widgetList.Find(g => g.view == widgetView);
             return widgetList.IndexOf(wdg);
         }
         

@@ -58,7 +58,7 @@ namespace RenlaNia.UI
             SetViewActive(false);
         }
 
-        IEnumerator ToWaitForFramesDo(int frameCount, Action fuc)
+        IEnumerator ToWaitForFramesDo(int frameCount, Action action)
         {
             // A frame count of 0 or less invokes the action on the first step of the coroutine,
             // with no frame wait.
@@ -66,23 +66,23 @@ namespace RenlaNia.UI
             {
                 yield return null;
             }
-            fuc?.Invoke();
+            action?.Invoke();
         }
 
-        protected void WaitForFramesDo(int frameCount = 1, Action fuc = null)
+        protected void WaitForFramesDo(int frameCount = 1, Action action = null)
         {
-            StartCoroutine(ToWaitForFramesDo(frameCount, fuc));
+            StartCoroutine(ToWaitForFramesDo(frameCount, action));
         }
 
-        IEnumerator ToWaitForSecondsDo(float seconds, Action fuc)
+        IEnumerator ToWaitForSecondsDo(float seconds, Action action)
         {
             yield return new WaitForSeconds(seconds);
-            fuc?.Invoke();
+            action?.Invoke();
         }
 
-        protected void WaitForSecondsDo(float seconds = 1, Action fuc = null)
+        protected void WaitForSecondsDo(float seconds = 1, Action action = null)
         {
-            StartCoroutine(ToWaitForSecondsDo(seconds, fuc));
+            StartCoroutine(ToWaitForSecondsDo(seconds, action));
         }
 
         public UIManager OwnerManager { get { return _ownerManager; } }
