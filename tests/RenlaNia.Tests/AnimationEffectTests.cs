@@ -21,7 +21,7 @@ namespace RenlaNia.Tests
             eff.effectClips.Add(new AnimEffectClip { tag = "exit", clipName = "close" });
         }
 
-        // J15: a window made from a template plays the tag's clip of its own Animation and opens and closes when each clip stops.
+        // A window made from a template plays the tag's clip of its own Animation and opens and closes when each clip stops.
         [Fact]
         public void WindowWaitsForEachMappedClip()
         {

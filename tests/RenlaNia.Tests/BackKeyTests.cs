@@ -34,7 +34,7 @@ namespace RenlaNia.Tests
             Frames(1);
         }
 
-        // J9: back goes to the loading bar when shown, else the top window (which closes), else the screen.
+        // Back goes to the loading bar when shown, else the top window (which closes), else the screen.
         [Fact]
         public void BackGoesToBarThenWindowThenScreen()
         {

@@ -24,7 +24,7 @@ namespace RenlaNia.Tests
             return Array.Find(root.GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
         }
 
-        // J12: btn_Ok, BtnOk, Ok and OkBtn call OnBtnOkClick with click audio (when the button plays it); "btn_" throws.
+        // The names btn_Ok, BtnOk, Ok and OkBtn call OnBtnOkClick with click audio (when the button plays it); "btn_" throws.
         [Fact]
         public void ActionButtonsCallViewHandlers()
         {

@@ -24,7 +24,7 @@ namespace RenlaNia.Tests
             return view.GetComponent<CanvasGroup>();
         }
 
-        // J14: the screen preset slides in from the right and out to the left by the canvas width; callback once at the end.
+        // The screen preset slides in from the right and out to the left by the canvas width; callback once at the end.
         [Fact]
         public void ScreenDefaultSlidesInAndOut()
         {

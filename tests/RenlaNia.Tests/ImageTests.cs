@@ -30,7 +30,7 @@ namespace RenlaNia.Tests
             return v;
         }
 
-        // J18: EmptyGraphic draws nothing; DistortionImage draws one sprite quad on the UI/Distortion material.
+        // EmptyGraphic draws nothing; DistortionImage draws one sprite quad on the UI/Distortion material.
         [Fact]
         public void EmptyAndDistortionImagesDraw()
         {

@@ -20,7 +20,7 @@ namespace RenlaNia.Tests
             Set(manager, "m_L10NSetting", setting);
         }
 
-        // J1: exact, case-sensitive lookup, null for unknown names, definitions in their order.
+        // Exact, case-sensitive lookup, null for unknown names, definitions in their order.
         [Fact]
         public void LanguageLookupIsExactAndOrdered()
         {
@@ -32,7 +32,7 @@ namespace RenlaNia.Tests
                 LanguageUtil.languageDefinitions.ConvertAll(d => d.uniqueName));
         }
 
-        // J11: texts, formats, sub ids, lists and languages through the manager's L10NSetting.
+        // Texts, formats, sub ids, lists and languages through the manager's L10NSetting.
         [Fact]
         public void ManagerGivesTextsOfSelectedLanguage()
         {

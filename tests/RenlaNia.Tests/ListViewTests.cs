@@ -48,7 +48,7 @@ namespace RenlaNia.Tests
 
         static UIListItemViewStandard View(UIListView list, int i) { return (UIListItemViewStandard)list.ItemToView(i); }
 
-        // J19: a vertical list sizes its content, gives views only to the items in view and reuses them when scrolled.
+        // A vertical list sizes its content, gives views only to the items in view and reuses them when scrolled.
         [Fact]
         public void VerticalListShowsItemsInViewAndReusesViews()
         {
@@ -76,7 +76,7 @@ namespace RenlaNia.Tests
             Assert.Equal(17, list.ItemPanel.childCount);
         }
 
-        // J19: every AddItem / AddItemAt form, removal by item and index, UpdateItem and SetItemsByCustomObject.
+        // Every AddItem / AddItemAt form, removal by item and index, UpdateItem and SetItemsByCustomObject.
         [Fact]
         public void AddRemoveAndUpdateItems()
         {
@@ -134,7 +134,7 @@ namespace RenlaNia.Tests
             Assert.Equal("late", View(list, 0).CaptionText.text);
         }
 
-        // J19: horizontal and grid content sizes, layout groups and layout indices (grid constraintCount from LayoutRow on the vertical axis).
+        // Horizontal and grid content sizes, layout groups and layout indices (grid constraintCount from LayoutRow on the vertical axis).
         [Fact]
         public void HorizontalAndGridLayouts()
         {
@@ -165,7 +165,7 @@ namespace RenlaNia.Tests
             Assert.True(c.GetItem(5).ColIndex == 1 && c.GetItem(5).RowIndex == 2);
         }
 
-        // J19: a grid on the vertical axis with fewer items than slots, and an empty one, updates without errors.
+        // A grid on the vertical axis with fewer items than slots, and an empty one, updates without errors.
         [Fact]
         public void SparseGridUpdatesWithoutErrors()
         {
@@ -177,7 +177,7 @@ namespace RenlaNia.Tests
             Assert.NotNull(list.ItemToView(2));
         }
 
-        // J19: AutoItemSize measures each item (inserts, removals, SetItemSize, RemeasureItemSize) and scroll positions count the padding.
+        // AutoItemSize measures each item (inserts, removals, SetItemSize, RemeasureItemSize) and scroll positions count the padding.
         [Fact]
         public void AutoItemSizeUsesMeasuredSizes()
         {
@@ -212,7 +212,7 @@ namespace RenlaNia.Tests
             Assert.Equal(new[] { 0, 1 }, h.InViewItemIndices);
         }
 
-        // J20: a click selects (single) or toggles (multiple); the selection follows inserts and removals.
+        // A click selects (single) or toggles (multiple); the selection follows inserts and removals.
         [Fact]
         public void ClickSelectsAndSelectionFollowsChanges()
         {
@@ -259,7 +259,7 @@ namespace RenlaNia.Tests
             Assert.Equal(-1, changes.Last());
         }
 
-        // J20: pointer, commit and remove-from-view events (once per event after views are reused); Interactable and Alpha on the list's CanvasGroup.
+        // Pointer, commit and remove-from-view events (once per event after views are reused); Interactable and Alpha on the list's CanvasGroup.
         [Fact]
         public void ItemEventsAndListState()
         {
@@ -298,7 +298,7 @@ namespace RenlaNia.Tests
             Assert.True(group.interactable && group.blocksRaycasts);
         }
 
-        // J21: dragging the ScrollRect updates the items in view, ScrollTo does so with no ScrollRect; a grid reports its fully visible items when they change.
+        // Dragging the ScrollRect updates the items in view, ScrollTo does so with no ScrollRect; a grid reports its fully visible items when they change.
         [Fact]
         public void ScrollChangesItemsInViewAndFullInView()
         {
@@ -333,7 +333,7 @@ namespace RenlaNia.Tests
             return $"{t.localScale.x:F2}/{t.GetComponent<CanvasGroup>().alpha:F2}/{t.localPosition.y:F0}";
         }
 
-        // J21: new views play the enter animation one after another; PlayItemsExitAnim / PlayItemsEnterAnim stagger over the items in view.
+        // New views play the enter animation one after another; PlayItemsExitAnim / PlayItemsEnterAnim stagger over the items in view.
         [Fact]
         public void ItemAnimationsAreStaggered()
         {
@@ -359,7 +359,7 @@ namespace RenlaNia.Tests
             Assert.All(Enumerable.Range(0, 5), i => Assert.Equal("1.00/1.00/0", Pose(list.ItemToView(i))));
         }
 
-        // J22: the default template (made under an active parent) and the holders Init builds; a
+        // The default template (made under an active parent) and the holders Init builds; a
         // standard item shows its caption, the selection tint and the data's interactable.
         [Fact]
         public void StandardItemShowsCaptionSelectionAndInteractable()

@@ -19,7 +19,7 @@ namespace RenlaNia.Tests
             return bar.GetComponentsInChildren<Text>(true)[0].text;
         }
 
-        // J7: the bar shows its message; a tap before cancelTime is ignored, after it cancels and hides the bar.
+        // The bar shows its message; a tap before cancelTime is ignored, after it cancels and hides the bar.
         [Fact]
         public void TapCancelsOnlyAfterCancelTime()
         {

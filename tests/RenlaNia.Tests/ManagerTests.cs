@@ -42,7 +42,7 @@ namespace RenlaNia.Tests
             return container;
         }
 
-        // J2: a view's SafeAreaContainer is fitted on load; the insets count from the bottom-left origin.
+        // A view's SafeAreaContainer is fitted on load; the insets count from the bottom-left origin.
         [Fact]
         public void SafeAreaContainerFitsOnLoad()
         {
@@ -84,7 +84,7 @@ namespace RenlaNia.Tests
             Assert.Equal(2f, UIUtil.GetPixelsToCanvasScale());
         }
 
-        // J3: InitAsync hides the templates, builds the layers, preloads one template at a time into the cache, then reports.
+        // InitAsync hides the templates, builds the layers, preloads one template at a time into the cache, then reports.
         [Fact]
         public void InitPreloadsOneAtATimeIntoCache()
         {
@@ -120,7 +120,7 @@ namespace RenlaNia.Tests
             Assert.Same(manager, UIManager.Main);
         }
 
-        // J10: the queries list the screen, then windows and widgets top down; AddView/CloseView follow the template's cache flag.
+        // The queries list the screen, then windows and widgets top down; AddView/CloseView follow the template's cache flag.
         [Fact]
         public void ViewQueriesAndAddCloseView()
         {

@@ -35,7 +35,7 @@ namespace RenlaNia.Tests
             return (TextMessage)manager.GetTopMessage();
         }
 
-        // J8: one message at a time, first in first out; each fades in, stays 3 s, fades out and is closed.
+        // One message at a time, first in first out; each fades in, stays 3 s, fades out and is closed.
         [Fact]
         public void MessagesShowOneAtATimeInOrder()
         {

@@ -19,7 +19,7 @@ namespace RenlaNia.Tests
 
         float Z(Transform t = null) { return (t ?? go.transform).localEulerAngles.z; }
 
-        // J17: on start the target turns clockwise at speed*60 degrees a second and stops after one turn.
+        // On start the target turns clockwise at speed*60 degrees a second and stops after one turn.
         [Fact]
         public void RotatesTargetOnStartOnce()
         {

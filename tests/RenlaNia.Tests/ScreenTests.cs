@@ -36,7 +36,7 @@ namespace RenlaNia.Tests
             return manager.CurrentScreen;
         }
 
-        // A caching template keeps its closed screen and reuses it; the template of the current cached screen gives a new view (issue 7).
+        // A caching template keeps its closed screen and reuses it; the template of the current cached screen gives a new view.
         [Fact]
         public void CachedScreenIsKeptAndReused()
         {

@@ -14,7 +14,7 @@ namespace RenlaNia.Tests
             public void AfterSeconds(float s, Action action) { WaitForSecondsDo(s, action); }
         }
 
-        // J13: visible, interactable and enabled wishes outlast SetViewActive(false) and take effect again with it.
+        // Visible, interactable and enabled wishes outlast SetViewActive(false) and take effect again with it.
         [Fact]
         public void ViewStateKeepsWishesAcrossDeactivation()
         {

@@ -14,7 +14,7 @@ namespace RenlaNia.Tests
             return string.Join(",", Enumerable.Range(0, layer.childCount).Select(i => layer.GetChild(i).name));
         }
 
-        // J5: a popped window opens over the added SolidColorModalOverlay and closes with it
+        // A popped window opens over the added SolidColorModalOverlay and closes with it
         [Fact]
         public void PopupWindowOpensOverOverlayAndCloses()
         {
